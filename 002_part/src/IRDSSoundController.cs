@@ -834,6 +834,7 @@ public class IRDSSoundController : MonoBehaviour {
 	public void StartEngineSound () {
 		startEngineSource.volume = masterVolume * startEngineVolume;
 		startEngineSource.Play();
+		startingEngine = true;
 	}
 	
 	
