@@ -13,7 +13,8 @@ public class SoundControllerTests : Scene {
 	private readonly IRDSWheel front;
 	private readonly IRDSWheel rear;
 
-	// A car at half revs and half its top speed, on the ground, with a blank clip for every sound.
+	// A car at half revs, half throttle and half its top speed, on the ground, slipping at 10 with
+	// its tires at 0.6 of their load, and a blank clip for every sound.
 	public SoundControllerTests () {
 		car = new GameObject("car");
 		car.transform.position = new Vector3(3, 0, 0);
@@ -23,6 +24,10 @@ public class SoundControllerTests : Scene {
 		front = Child("front wheel", car.transform, new Vector3(0, 0, 1)).AddComponent<IRDSWheel>();
 		rear = Child("rear wheel", car.transform, new Vector3(0, 0, -1)).AddComponent<IRDSWheel>();
 		input.U = new[] { front, rear };
+		front.normalForce = rear.normalForce = 1000;
+		front.Fx = front.Fy = rear.Fx = rear.Fy = 600;
+		input.slipVelo = 10;
+		input.aA = 0.5f;
 		input.carSpeed = 25;
 		input.topSpeed = 50;
 		input.onGround = true;
@@ -241,7 +246,6 @@ public class SoundControllerTests : Scene {
 	[Fact]
 	public void TiresForceStaysWithinZeroAndOneAndIsZeroWithAWheelWithoutNormalForce () {
 		car.SendMessage("Start");
-		front.normalForce = rear.normalForce = 1000;
 		front.Fx = front.Fy = rear.Fx = rear.Fy = 3000;
 		Frame(1);
 		Assert.Equal(1, sound.tiresForce);
@@ -310,10 +314,6 @@ public class SoundControllerTests : Scene {
 
 	[Fact]
 	public void ExtraClipsTakeThePitchOfTheirOption () {
-		front.normalForce = rear.normalForce = 1000;
-		front.Fx = front.Fy = rear.Fx = rear.Fy = 600;
-		input.slipVelo = 10;
-		input.aA = 0.5f;
 		IRDSAudioClips[] clips = new IRDSAudioClips[6];
 		for (int i = 0; i < clips.Length; i++) {
 			clips[i] = Extra();
@@ -337,10 +337,6 @@ public class SoundControllerTests : Scene {
 
 	[Fact]
 	public void ExtraClipsTakeTheVolumeOfTheirOptionAndPlay () {
-		front.normalForce = rear.normalForce = 1000;
-		front.Fx = front.Fy = rear.Fx = rear.Fy = 600;
-		input.slipVelo = 10;
-		input.aA = 0.5f;
 		IRDSAudioVolumeOptions[] options = { IRDSAudioVolumeOptions.None, IRDSAudioVolumeOptions.RpmDependent, IRDSAudioVolumeOptions.SpeedDependent,
 			IRDSAudioVolumeOptions.ThrottleDependent, IRDSAudioVolumeOptions.Tire_Grip_n_Force, IRDSAudioVolumeOptions.SpeedDependent };
 		IRDSAudioClips[] clips = new IRDSAudioClips[options.Length];
