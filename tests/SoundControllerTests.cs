@@ -297,14 +297,17 @@ public class SoundControllerTests : Scene {
 		input.brakeInput = 1;
 		input.slipVelo = 20;
 		input.lastShiftTime = 3;
-		input.grassSound = input.gravelSound = sound.isSkid = true;
+		input.grassSound = input.gravelSound = sound.isSkid = input.activatePoliceSiren = drivetrain.startEngine = true;
+		front.compresionRatio = 5;
+		IRDSAudioClips extra = Extra();
 		car.SendMessage("Start");
 		sound.scratchVolume = 1;
 		Frame(3);
 		sound.Crash(1);
 		sound.BackFire();
 		AudioSource[] sources = { sound.GetEngineSource(), sound.GetCrashSource(), sound.GetSkidSource(), sound.GetTurboSource(), sound.GetGearsSource(),
-			sound.GetGravelSource(), sound.GetBackFireSource(), sound.breakSoundSource, sound.grassSource, sound.windSource, sound.scratchSource };
+			sound.GetGravelSource(), sound.GetBackFireSource(), sound.breakSoundSource, sound.grassSource, sound.windSource, sound.scratchSource,
+			sound.policeSirenSource, sound.startEngineSource, sound.tireBumpSource[0], extra.source };
 		Assert.All(sources, source => Assert.NotEqual(0, source.volume));
 
 		Time.timeScale = 0;
@@ -360,6 +363,10 @@ public class SoundControllerTests : Scene {
 			Assert.Equal(volumes[i], clips[i].source.volume, 5);
 			Assert.Equal(volumes[i] != 0, clips[i].source.isPlaying);
 		}
+
+		sound.masterVolume = 0;
+		Frame(2);
+		Assert.All(clips, clip => Assert.Equal(0, clip.source.volume));
 	}
 
 	[Fact]

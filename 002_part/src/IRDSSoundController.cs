@@ -492,6 +492,14 @@ public class IRDSSoundController : MonoBehaviour {
 		grassSource.volume = 0;
 		windSource.volume = 0;
 		scratchSource.volume = 0;
+		policeSirenSource.volume = 0;
+		startEngineSource.volume = 0;
+		foreach (AudioSource bumpSource in tireBumpSource) {
+			bumpSource.volume = 0;
+		}
+		foreach (IRDSAudioClips clip in extraAudioClips) {
+			clip.source.volume = 0;
+		}
 	}
 
 
@@ -880,7 +888,7 @@ public class IRDSSoundController : MonoBehaviour {
 				break;
 				case IRDSAudioVolumeOptions.RpmDependent:
 					if (drivetrain) {
-						extraAudioClips[i].source.volume = masterVolume * extraAudioClips[i].minVol + extraAudioClips[i].maxVol * drivetrain.ca / drivetrain.CR;
+						extraAudioClips[i].source.volume = masterVolume * (extraAudioClips[i].minVol + extraAudioClips[i].maxVol * drivetrain.ca / drivetrain.CR);
 								
 						if (!extraAudioClips[i].source.isPlaying && extraAudioClips[i].source.volume != 0) {
 							extraAudioClips[i].source.Play();
@@ -889,7 +897,7 @@ public class IRDSSoundController : MonoBehaviour {
 				break;
 				case IRDSAudioVolumeOptions.SpeedDependent:
 					if (carController.GetCarSpeed() > extraAudioClips[i].volMinSpeed) {
-						extraAudioClips[i].source.volume = masterVolume * extraAudioClips[i].minVol + (extraAudioClips[i].maxVol * carController.GetCarSpeed() / extraAudioClips[i].volMaxSpeed);
+						extraAudioClips[i].source.volume = masterVolume * (extraAudioClips[i].minVol + (extraAudioClips[i].maxVol * carController.GetCarSpeed() / extraAudioClips[i].volMaxSpeed));
 					}
 					else {
 						extraAudioClips[i].source.volume = 0;
@@ -907,7 +915,7 @@ public class IRDSSoundController : MonoBehaviour {
 					}
 				break;
 				case IRDSAudioVolumeOptions.Tire_Grip_n_Force:
-					extraAudioClips[i].source.volume = extraAudioClips[i].gripSpeedVol.Evaluate(Mathf.Abs(carController.GetSlipVelo()) / 20.0f);
+					extraAudioClips[i].source.volume = masterVolume * extraAudioClips[i].gripSpeedVol.Evaluate(Mathf.Abs(carController.GetSlipVelo()) / 20.0f);
 					extraAudioClips[i].source.volume *= extraAudioClips[i].tireForceVol.Evaluate(tiresForce) *
 													   extraAudioClips[i].volumeMultiplier;
 												   
