@@ -398,7 +398,7 @@ public class IRDSSoundController : MonoBehaviour {
 			
 			// Gravel Sound
 			if (DG) {
-				graveSoundUpdate();
+				gravelSoundUpdate();
 			}
 
 			// grass
@@ -421,7 +421,7 @@ public class IRDSSoundController : MonoBehaviour {
 			if (drivetrain && drivetrain.Cs != 0) {	
 				// Turbo Sound
 				if (De != null && turboSource != null) {
-					turboSounsUpdate();
+					turboSoundUpdate();
 				}
 				
 				// Blow Off Valve Sound
@@ -697,7 +697,7 @@ public class IRDSSoundController : MonoBehaviour {
 	
 
 
-	void graveSoundUpdate () {
+	void gravelSoundUpdate () {
 		
 		if (carController.GetOnGround() == true) {
 			if (carController.gravelSound == true) {
@@ -738,7 +738,7 @@ public class IRDSSoundController : MonoBehaviour {
 	
 	
 	
-	void turboSounsUpdate () {
+	void turboSoundUpdate () {
 		
 		// turbo pitch and volume
 		turboSource.pitch = turboMinPitch + turboMaxPitch * drivetrain.ca / drivetrain.CR;
