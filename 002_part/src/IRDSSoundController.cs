@@ -199,9 +199,7 @@ public class IRDSSoundController : MonoBehaviour {
 			sourceObject.audio.playOnAwake = false;
 		}
 		
-		AudioSource returnSource = sourceObject.audio;
-		
-		return returnSource;
+		return sourceObject.audio;
 	}
 
 
@@ -359,8 +357,8 @@ public class IRDSSoundController : MonoBehaviour {
 		gearsSource = CreateAudioSource (Df, false, 0, false, false, false, "gears");
 
 		/// Getting and Controller and Drivetrain
-		carController = GetComponent(typeof(IRDSCarControllInput)) as IRDSCarControllInput;
-		drivetrain = GetComponent(typeof(IRDSDrivetrain)) as IRDSDrivetrain;
+		carController = GetComponent<IRDSCarControllInput>();
+		drivetrain = GetComponent<IRDSDrivetrain>();
 		
 		CreateTireBumpSound();
 
@@ -982,18 +980,13 @@ public class IRDSSoundController : MonoBehaviour {
 							}
 							break;
 						case IRDSAudioEvents.Physic_Material:
-							bool b = false;
 							if (extraAudioClips[i].isTouchingMaterial) {
-								b = true;
+								extraAudioClips[i].source.mute = false;
 								extraAudioClips[i].isTouchingMaterial = false;
 							}					
 							else {
 								extraAudioClips[i].source.mute = true;
 								extraAudioClips[i].numberOfTimesPlayed = 0;
-							}
-							
-							if (b) {
-								extraAudioClips[i].source.mute = false;
 							}
 							break;
 						case IRDSAudioEvents.Overtake:

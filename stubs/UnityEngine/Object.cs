@@ -106,10 +106,6 @@ namespace UnityEngine {
 		public AudioSource audio { get { return gameObject.audio; } }
 		public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
 
-		public Component GetComponent (Type type) {
-			return gameObject.GetComponent(type);
-		}
-
 		public T GetComponent<T> () where T : Component {
 			return gameObject.GetComponent<T>();
 		}
