@@ -1166,31 +1166,31 @@ public class IRDSSoundController : MonoBehaviour {
 
 
 	void PlaySoundByEvent (IRDSAudioClips audioClip) {
-		bool b = false;
+		bool playsUsedUp = false;
 		
 		// Looping clips are never triggered by events; they rely on the play and playOnAwake flags
 		// or on the volume options.
 		if (!audioClip.loop) {
 			if (audioClip.isPerNumberOfPlays) {
 				// With isPerNumberOfPlays the counter caps plays per event occurrence; after
-				// reaching the cap, b blocks further plays until the event flag goes false and the
-				// counter is reset.
+				// reaching the cap, playsUsedUp blocks further plays until the event flag goes
+				// false and the counter is reset.
 				if (audioClip.numberOfTimesPlayed < audioClip.numberOfPlaysPerEvent) {
 					audioClip.numberOfTimesPlayed++;
 				}
 				else {
-					b = true;
+					playsUsedUp = true;
 				}
 			}
 			
 			// With isTimeInterval, plays are spaced at least timeInterval seconds apart. For
 			// example, with an interval of 2 and a last play at 10, the next play can happen only
 			// after 12.
-			if (audioClip.isTimeInterval && Time.time - audioClip.timeInterval > audioClip.lastTimePlayed && !b) {
+			if (audioClip.isTimeInterval && Time.time - audioClip.timeInterval > audioClip.lastTimePlayed && !playsUsedUp) {
 				audioClip.lastTimePlayed = Time.time;
 				audioClip.source.PlayOneShot(audioClip.audio);
 			}
-			else if (!b && !audioClip.isTimeInterval) {
+			else if (!playsUsedUp && !audioClip.isTimeInterval) {
 				audioClip.source.PlayOneShot(audioClip.audio);
 			}
 		}
